@@ -1,0 +1,17 @@
+using System;
+
+/// <summary>
+/// Serializable for inspector editing; value is item-specific.
+/// </summary>
+[Serializable]
+public class ShopItemBalance
+{
+    public string name;
+    public int price;
+    public float value;
+
+    public override string ToString()
+    {
+        return string.Format("<color=green>ShopItem</color> Name:<color=yellow>{0}</color> Price:<color=yellow>{1}</color> Value:<color=yellow>{2}</color>", name, price, value);
+    }
+}
