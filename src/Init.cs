@@ -130,6 +130,7 @@ public class Init : MonoBehaviour
                         tmp.transform.localPosition = currentPrefab[j].transform.localPosition;
                         tmp.transform.localRotation = currentPrefab[j].transform.localRotation;
                         tmp.transform.localScale = currentPrefab[j].transform.localScale;
+                        meshCollider.AddRange(tmp.GetComponentsInChildren<MeshCollider>());
                         
 
                         timer = timeDelay;
