@@ -96,9 +96,7 @@ public class GameManager : MonoBehaviour {
 
 
 		Camera.main.GetComponent<RCCCarCamera> ().playerCar = car [idCar].transform;
-		// Uses the car's world height as a yaw angle in degrees, so the initial camera heading
-		// depends on where the car stands.
-		Camera.main.transform.eulerAngles = new Vector3 (Camera.main.transform.eulerAngles.x, Camera.main.GetComponent<RCCCarCamera> ().playerCar.position.y + 135f, Camera.main.transform.eulerAngles.z);
+		Camera.main.transform.eulerAngles = new Vector3 (Camera.main.transform.eulerAngles.x, Camera.main.GetComponent<RCCCarCamera> ().playerCar.eulerAngles.y + 135f, Camera.main.transform.eulerAngles.z);
 		shop.SetActive (true);
 
 

@@ -30,19 +30,18 @@ public class RestoreMeshBaker : MonoBehaviour {
     {
         yield return new WaitForRealSeconds( 0.1f);
          
-        // separator must be nonzero, and above the object count col is 0 and no batch advances.
-        int col = (mbd[numparent].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count) / separator;
+        // separator must be nonzero; above the object count the batches hold one object each.
+        int col = System.Math.Max(1, (mbd[numparent].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count) / separator);
         int razn = (mbd[numparent].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count) - (col * separator);
 
 
         int lastcount = col + part;
        
 
-        // lastcount can only exceed the count when part already did, so in practice batches stop
-        // at col.
+        // The last batch takes what is left.
         if (lastcount > mbd[numparent].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count)
         {
-            lastcount = part + razn;
+            lastcount = mbd[numparent].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count;
         }
 
         for (int i = part; i < lastcount; i++)
@@ -83,7 +82,7 @@ public class RestoreMeshBaker : MonoBehaviour {
         yield return new WaitForSeconds(2);
         mbd[i].AddDeleteGameObjects(mbd[i].GetComponentInParent<MB3_TextureBaker>().objsToMesh.ToArray(), null, true);
         mbd[i].Apply();
-        if (i < mbd.Length)
+        if (i + 1 < mbd.Length)
         {
             i++;
             StartCoroutine(start(vars,i));

@@ -55,7 +55,7 @@ public class GameTests
 		Assert.Equal(2, gm.completeMisssions);
 		Assert.True(Shown("Location(Clone)"));
 		Assert.Equal(car, Find("MainCamera").GetComponent<RCCCarCamera>().playerCar);
-		Assert.Equal(138, Find("MainCamera").transform.eulerAngles.y, 3);
+		Assert.Equal(135, Find("MainCamera").transform.eulerAngles.y, 3);
 		Assert.True(Shown("Shop"));
 		Assert.True(Shown("LoadingScreen"));
 		Run("wait 0.5");
@@ -355,6 +355,17 @@ public class GameTests
 		Assert.Empty(second);
 		Run("wait 1");
 		Assert.Equal(Find("TextureBaker1").GetComponent<MB3_TextureBaker>().objsToMesh, second);
+
+		// 11 objects with separator 4 end on a batch of 1; 3 objects are fewer than separator.
+		Program.Start();
+		Find("Baker").GetComponent<RestoreMeshBaker>().separator = 4;
+		var eleven = Find("TextureBaker0").GetComponent<MB3_TextureBaker>().objsToMesh;
+		eleven.AddRange(Enumerable.Range(5, 6).Select(k => new GameObject("Mesh0" + k)));
+		var three = Find("TextureBaker1").GetComponent<MB3_TextureBaker>().objsToMesh;
+		three.RemoveRange(3, 2);
+		Run("wait 2");
+		Assert.Equal(eleven, Find("MultiMeshBaker0").GetComponent<MB3_MultiMeshBaker>().objsInCombinedMesh);
+		Assert.Equal(three, Find("MultiMeshBaker1").GetComponent<MB3_MultiMeshBaker>().objsInCombinedMesh);
 	}
 
 	[Fact]
