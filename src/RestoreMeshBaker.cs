@@ -13,59 +13,57 @@ public class RestoreMeshBaker : MonoBehaviour {
     public int separator;
     public GameObject outres;
     List<GameObject> Nextpart = new List<GameObject>();
-    int с;
     // Use this for initialization
     void Awake () {
         mbd = go.GetComponentsInChildren<MB3_MultiMeshBaker>();
          
-        StartCoroutine(startdir(mbd, 0,0));
+        StartCoroutine(AddBatch(mbd, 0,0));
          
     }
      
     /// <summary>
-    /// Each pass adds col = count / separator objects, e.g. 10 objects with separator 3 give
-    /// batches of 3.
+    /// Each pass adds batchSize = count / separator objects, e.g. 10 objects with separator 3
+    /// give batches of 3.
     /// </summary>
-    IEnumerator startdir(MB3_MultiMeshBaker[] mbd, int numparent, int part)
+    IEnumerator AddBatch(MB3_MultiMeshBaker[] mbd, int bakerIndex, int part)
     {
         yield return new WaitForRealSeconds( 0.1f);
          
         // separator must be nonzero; above the object count the batches hold one object each.
-        int col = System.Math.Max(1, (mbd[numparent].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count) / separator);
-        int razn = (mbd[numparent].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count) - (col * separator);
+        int batchSize = System.Math.Max(1, mbd[bakerIndex].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count / separator);
 
 
-        int lastcount = col + part;
+        int batchEnd = batchSize + part;
        
 
         // The last batch takes what is left.
-        if (lastcount > mbd[numparent].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count)
+        if (batchEnd > mbd[bakerIndex].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count)
         {
-            lastcount = mbd[numparent].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count;
+            batchEnd = mbd[bakerIndex].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count;
         }
 
-        for (int i = part; i < lastcount; i++)
+        for (int i = part; i < batchEnd; i++)
         {
-            Nextpart.Add(mbd[numparent].GetComponentInParent<MB3_TextureBaker>().objsToMesh[i]);
+            Nextpart.Add(mbd[bakerIndex].GetComponentInParent<MB3_TextureBaker>().objsToMesh[i]);
         }
-        mbd[numparent].AddDeleteGameObjects(Nextpart.ToArray(), null, true);
-        mbd[numparent].Apply();
+        mbd[bakerIndex].AddDeleteGameObjects(Nextpart.ToArray(), null, true);
+        mbd[bakerIndex].Apply();
         
-        part = col + part;
+        part = batchSize + part;
         Nextpart.Clear();
-        if (part < mbd[numparent].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count)
+        if (part < mbd[bakerIndex].GetComponentInParent<MB3_TextureBaker>().objsToMesh.Count)
         {
             // Each batch starts a new coroutine for the next, then moves to the next baker once
             // all objects are added.
-            StartCoroutine(startdir(mbd, numparent, part));
+            StartCoroutine(AddBatch(mbd, bakerIndex, part));
         }
         else
         {
-            numparent++;
+            bakerIndex++;
             part = 0;
-            if (numparent < mbd.Length)
+            if (bakerIndex < mbd.Length)
             {
-                StartCoroutine(startdir(mbd, numparent, part));
+                StartCoroutine(AddBatch(mbd, bakerIndex, part));
             }
             else
             {
@@ -77,7 +75,7 @@ public class RestoreMeshBaker : MonoBehaviour {
 
 
 
-    IEnumerator start(MB3_MultiMeshBaker[] vars, int i)
+    IEnumerator AddAll(MB3_MultiMeshBaker[] bakers, int i)
     {
         yield return new WaitForSeconds(2);
         mbd[i].AddDeleteGameObjects(mbd[i].GetComponentInParent<MB3_TextureBaker>().objsToMesh.ToArray(), null, true);
@@ -85,7 +83,7 @@ public class RestoreMeshBaker : MonoBehaviour {
         if (i + 1 < mbd.Length)
         {
             i++;
-            StartCoroutine(start(vars,i));
+            StartCoroutine(AddAll(bakers,i));
         }
         else
         {
