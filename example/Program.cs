@@ -167,7 +167,6 @@ public static class Program
 		init.prefabs = new List<GameObject> { houses, trees };
 		init.currentList = new List<Transform>();
 		init.canvas = Add("LoaderCanvas").AddComponent<Canvas>();
-		init.canvas.gameObject.AddComponent<RectTransform>();
 		init.loadingScreen = Host.Prefab("LoaderScreen");
 		Add("Fill", init.loadingScreen.transform).AddComponent<Image>().type = Image.Type.Filled;
 		Add("Title", init.loadingScreen.transform).AddComponent<Text>();

@@ -29,7 +29,7 @@ public class Init : MonoBehaviour
 
     public GameObject loadingScreen;
     GameObject parent;
-    List<MeshCollider> meshCollider;
+    List<MeshCollider> meshColliders;
 
     public Canvas canvas;
   
@@ -63,14 +63,13 @@ public class Init : MonoBehaviour
 
         instLoading = Instantiate (loadingScreen, canvas.transform.position, canvas.transform.rotation);
         instLoading.transform.parent = canvas.transform;
-        var rectCanvas=canvas.GetComponent<RectTransform>().rect;
 
         instLoading.transform.localPosition = Vector3.zero;
-        foreach (Image ob in instLoading.GetComponentsInChildren<Image>())
+        foreach (Image image in instLoading.GetComponentsInChildren<Image>())
         {
-            if (ob.type==Image.Type.Filled)
+            if (image.type==Image.Type.Filled)
             {
-                fill = ob;
+                fill = image;
                 break;
             }
         }
@@ -81,18 +80,17 @@ public class Init : MonoBehaviour
         txt2 = instLoading.GetComponentsInChildren<Text>()[1];
         txt2.text = "(0 / " + prefabs.Count + ")";
 
-        meshCollider = new List<MeshCollider>();
+        meshColliders = new List<MeshCollider>();
 
         // The first child appears after three delays; later ones wait one delay each.
         timer = timeDelay*3;
-        parent = null;
         // Reuses an existing scene object with the prefab's name as the parent, else creates one.
         parent = GameObject.Find(prefabs[i].name);
         if (parent == null)
-            parent = new GameObject(prefabs[i].name); ;
-        foreach (Transform v in prefabs[i].transform)
+            parent = new GameObject(prefabs[i].name);
+        foreach (Transform child in prefabs[i].transform)
         {
-            currentList.Add(v);
+            currentList.Add(child);
              
         }
         parent.transform.position = prefabs[i].transform.position;
@@ -102,7 +100,7 @@ public class Init : MonoBehaviour
 	}
     public void EnableMeshCollider(int i)
     {
-        meshCollider[i].enabled = true;
+        meshColliders[i].enabled = true;
     }
 
 	// Update is called once per frame
@@ -125,12 +123,12 @@ public class Init : MonoBehaviour
                     {
                         // The timer resets only after a copy, so skipped entries advance on the
                         // next frame.
-                        var tmp = Instantiate(currentPrefab[j].gameObject) as GameObject;
-                        tmp.transform.parent = parent.transform;
-                        tmp.transform.localPosition = currentPrefab[j].transform.localPosition;
-                        tmp.transform.localRotation = currentPrefab[j].transform.localRotation;
-                        tmp.transform.localScale = currentPrefab[j].transform.localScale;
-                        meshCollider.AddRange(tmp.GetComponentsInChildren<MeshCollider>());
+                        var copy = Instantiate(currentPrefab[j].gameObject);
+                        copy.transform.parent = parent.transform;
+                        copy.transform.localPosition = currentPrefab[j].transform.localPosition;
+                        copy.transform.localRotation = currentPrefab[j].transform.localRotation;
+                        copy.transform.localScale = currentPrefab[j].transform.localScale;
+                        meshColliders.AddRange(copy.GetComponentsInChildren<MeshCollider>());
                         
 
                         timer = timeDelay;
@@ -138,7 +136,7 @@ public class Init : MonoBehaviour
                     j++;
                     // currentList keeps every earlier prefab's children, so j counts only the
                     // current prefab and the bar stays below full after the first.
-                    fill.fillAmount = ((float)j/(float)currentList.Count);
+                    fill.fillAmount = (float)j / currentList.Count;
 
                 }
                 else
@@ -158,12 +156,11 @@ public class Init : MonoBehaviour
                     }
                     else
                     {
-                        parent = null;
                         parent = GameObject.Find(prefabs[i].name);
                         
-                        foreach (Transform v in prefabs[i].transform)
+                        foreach (Transform child in prefabs[i].transform)
                         {
-                            currentList.Add(v);
+                            currentList.Add(child);
                         }
                         if (parent == null)
                             parent = new GameObject(prefabs[i].name);
@@ -182,7 +179,7 @@ public class Init : MonoBehaviour
                     Destroy(this);
                     Destroy(gameObject);
                 }
-                fill.fillAmount = ((float)currentList.Count / (float)currentList.Count);
+                fill.fillAmount = (float)currentList.Count / currentList.Count;
             }
            
 

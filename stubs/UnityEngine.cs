@@ -292,8 +292,6 @@ namespace UnityEngine
 		public static Vector3 operator *(Quaternion a, Vector3 v) => Vector3.Of(N.Vector3.Transform(v.n, a.q));
 	}
 
-	public struct Rect { }
-
 	public static class Time
 	{
 		public static float timeScale = 1;
@@ -377,11 +375,6 @@ namespace UnityEngine
 	}
 
 	public class Canvas : Behaviour { }
-
-	public class RectTransform : Component
-	{
-		public Rect rect;
-	}
 
 	public abstract class CustomYieldInstruction
 	{
