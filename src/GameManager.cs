@@ -308,7 +308,7 @@ public class GameManager : MonoBehaviour {
 			car[idCar].GetComponent<RCCCarControllerV2>().engineTorque -= 3000;
 			// Cuts the restored speed by a quarter per whiilInMud count, e.g. MaxSpeedCar 100 with
 			// 2 gives 100, 75, 56.25.
-			for(int while1 = 0; while1 < car [idCar].GetComponent<carStatsBox>().whiilInMud; while1++)
+			for(int wheel = 0; wheel < car [idCar].GetComponent<carStatsBox>().whiilInMud; wheel++)
 			{
 				speedUnLow -= speedUnLow / 4;
 			}
